@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Blazored.LocalStorage;
 using BrasaFen.Client.Models;
 using BrasaFen.Services;
+using Flurl;
 using Flurl.Http;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

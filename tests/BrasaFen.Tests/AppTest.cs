@@ -1,0 +1,71 @@
+using Bunit;
+using BrasaFen.Client;
+using Flurl.Http.Testing;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+
+namespace BrasaFen.Tests;
+
+/// <summary>
+/// Renders the app as Program joins it: Program's services, bUnit's JS interop standing in for the
+/// browser (local storage, PageLoaded, the scroll observer) and Flurl's HttpTest answering the
+/// catalogue's `list` and `getAttribution` on the app's origin.
+/// </summary>
+public abstract class AppTest : BunitContext
+{
+    protected readonly HttpTest Http = new();
+
+    /// <summary>
+    /// Six families with their own category, style count and subsets, then twenty one-style
+    /// sans-serif fillers, so the list runs past the first page of 18 cards.
+    /// </summary>
+    protected static readonly Dictionary<string, object> Catalogue = new[]
+    {
+        Family("Aleo", "serif", new[] { 300, 400, 700 }, new[] { "normal", "italic" }, "latin", "latin-ext"),
+        Family("Lato", "sans-serif", new[] { 400, 700 }, new[] { "normal", "italic" }, "latin"),
+        Family("Lobster", "display", new[] { 400 }, new[] { "normal" }, "cyrillic", "latin"),
+        Family("Caveat", "handwriting", new[] { 400, 700 }, new[] { "normal" }, "latin"),
+        Family("Fira Code", "monospace", new[] { 300, 400, 500, 600, 700 }, new[] { "normal" }, "greek", "latin"),
+        Family("Noto Serif Tibetan", "serif", new[] { 400 }, new[] { "normal" }, "tibetan"),
+    }.Concat(Enumerable.Range(1, 20).Select(i => Family($"Filler {i:00}", "sans-serif", new[] { 400 }, new[] { "normal" }, "latin")))
+     .ToDictionary(f => f.Key, f => f.Value);
+
+    protected AppTest()
+    {
+        Program.AddServices(Services, "http://localhost/");
+        AddBunitPersistentComponentState();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Http.ForCallsTo("http://localhost/list").RespondWith(JsonConvert.SerializeObject(Catalogue));
+        Http.ForCallsTo("http://localhost/getAttribution*").WithQueryParam("family", "aleo")
+            .RespondWithJson(new { family = "aleo", license_name = "SIL Open Font License, 1.1", license_url = "https://example.com/ofl", copyright = "Copyright 2020 The Aleo Authors (https://example.com/aleo)" });
+        Http.ForCallsTo("http://localhost/getAttribution*").RespondWith("", 404);
+    }
+
+    private static KeyValuePair<string, object> Family(string name, string category, int[] weights, string[] styles, params string[] subsets)
+        => new(name.ToLower().Replace(" ", "-"), new
+        {
+            familyName = name,
+            category,
+            isVariable = false,
+            weights,
+            styles,
+            defSubset = subsets[0],
+            variants = subsets.ToDictionary(s => s, s => weights.Length * styles.Length),
+        });
+
+    /// <summary>
+    /// Opens the app at a route, as the browser does on a start or a reload.
+    /// </summary>
+    protected IRenderedComponent<App> Open(string route)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(route);
+        return Render<App>();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        Http.Dispose();
+        base.Dispose(disposing);
+    }
+}
