@@ -4,6 +4,7 @@ using Flurl.Http.Testing;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using Xunit;
 
 namespace BrasaFen.Tests;
 
@@ -62,6 +63,20 @@ public abstract class AppTest : BunitContext
         Services.GetRequiredService<NavigationManager>().NavigateTo(route);
         return Render<App>();
     }
+
+    protected void Navigate(string route) => Services.GetRequiredService<NavigationManager>().NavigateTo(route);
+
+    /// <summary>
+    /// Opens the Browse page and waits for the catalogue.
+    /// </summary>
+    protected IRenderedComponent<App> Browse()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Equal($"{Catalogue.Count} families", Families(app)));
+        return app;
+    }
+
+    protected static string Families(IRenderedComponent<App> app) => app.Find("p.families").TextContent;
 
     protected override void Dispose(bool disposing)
     {

@@ -278,8 +278,8 @@ namespace BrasaFen.Client.Pages
             GroupedVariant toReturn = new GroupedVariant();
             Dictionary<string, DisplayVariant> fonts = new Dictionary<string, DisplayVariant>();
             bool IsCached = false;
-            // A non-empty cascaded cache is used in place of fetching the list; entries taken from
-            // it are then edited in place below.
+            // A non-empty cascaded cache is used in place of fetching the list; the entry taken from
+            // it is copied below, so the edits stay on this page.
             if (CachedVariants != null && CachedVariants.Count > 0)
             {
                 fonts = CachedVariants;
@@ -295,10 +295,8 @@ namespace BrasaFen.Client.Pages
             if (fonts!.ContainsKey(family))
             {
                 toReturn.FontQuery = EnvVars.GetBaseUrl() + "/css?family=" + family + ":";
-                toReturn.CurrVariant = fonts[family];
+                toReturn.CurrVariant = JsonConvert.DeserializeObject<DisplayVariant>(JsonConvert.SerializeObject(fonts[family]));
 
-                // The Styles list is reversed in place, so a shared cached entry flips order each
-                // time this runs for that family.
                 toReturn.CurrVariant.Styles.Reverse();
                 toReturn.CurrVariant.Category = toReturn.CurrVariant.Category.Replace("-", " ");
                 toReturn.CurrVariant.Category = UppercaseFirst(toReturn.CurrVariant.Category);

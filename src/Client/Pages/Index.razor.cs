@@ -96,7 +96,7 @@ namespace BrasaFen.Client.Pages
                 "tamil",
                 "telugu",
                 "thai",
-                "tebetan",
+                "tibetan",
                 "vietnamese",
              };
 
