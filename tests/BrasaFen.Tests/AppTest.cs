@@ -1,5 +1,6 @@
 using Bunit;
 using BrasaFen.Client;
+using BrasaFen.Services;
 using Flurl.Http.Testing;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -32,6 +33,12 @@ public abstract class AppTest : BunitContext
     }.Concat(Enumerable.Range(1, 20).Select(i => Family($"Filler {i:00}", "sans-serif", new[] { 400 }, new[] { "normal" }, "latin")))
      .ToDictionary(f => f.Key, f => f.Value);
 
+    static AppTest()
+    {
+        // Debounce timers and requests finish off the test's thread; give them time on a busy machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(5);
+    }
+
     protected AppTest()
     {
         Program.AddServices(Services, "http://localhost/");
@@ -58,7 +65,7 @@ public abstract class AppTest : BunitContext
     /// <summary>
     /// Opens the app at a route, as the browser does on a start or a reload.
     /// </summary>
-    protected IRenderedComponent<App> Open(string route)
+    public IRenderedComponent<App> Open(string route)
     {
         Services.GetRequiredService<NavigationManager>().NavigateTo(route);
         return Render<App>();
@@ -69,11 +76,52 @@ public abstract class AppTest : BunitContext
     /// <summary>
     /// Opens the Browse page and waits for the catalogue.
     /// </summary>
-    protected IRenderedComponent<App> Browse()
+    public IRenderedComponent<App> Browse()
     {
         var app = Open("/");
         app.WaitForAssertion(() => Assert.Equal($"{Catalogue.Count} families", Families(app)));
         return app;
+    }
+
+    /// <summary>
+    /// Runs a user's action on the renderer's thread and waits for it, so that no render from a
+    /// debounce timer or a finished request slips in between finding an element and acting on it.
+    /// </summary>
+    protected static void Act(IRenderedComponent<App> app, Action action) => app.InvokeAsync(action).GetAwaiter().GetResult();
+
+    protected static void Click(IRenderedComponent<App> app, string selector, string? text = null)
+        => Act(app, () => app.FindAll(selector).First(e => text == null || e.TextContent == text).Click());
+
+    /// <summary>
+    /// Types into a field as a user does: the input, then the key coming up.
+    /// </summary>
+    protected static void Type(IRenderedComponent<App> app, string selector, string text) => Act(app, () =>
+    {
+        app.Find(selector).Input(text);
+        app.Find(selector).KeyUp();
+    });
+
+    protected static void Slide(IRenderedComponent<App> app, string selector, string value) => Act(app, () => app.Find(selector).Input(value));
+
+    /// <summary>
+    /// What the app last wrote to local storage under "Preferences".
+    /// </summary>
+    protected string SavedPreferences() => (string)JSInterop.Invocations["localStorage.setItem"].Last().Arguments[1]!;
+
+    protected Data SavedData() => JsonConvert.DeserializeObject<Data>(System.Text.Json.JsonSerializer.Deserialize<string>(SavedPreferences())!)!;
+
+    /// <summary>
+    /// A new start of the app in the same browser: the preferences saved before are there to read.
+    /// </summary>
+    protected static AppTest Reload(string savedPreferences)
+    {
+        var session = new Session();
+        session.JSInterop.Setup<string>("localStorage.getItem", "Preferences").SetResult(savedPreferences);
+        return session;
+    }
+
+    private sealed class Session : AppTest
+    {
     }
 
     protected static string Families(IRenderedComponent<App> app) => app.Find("p.families").TextContent;

@@ -1,14 +1,49 @@
 using Bunit;
+using BrasaFen.Client;
 using Xunit;
 
 namespace BrasaFen.Tests;
 
 /// <summary>
-/// The family page (Pages/FontFamily): what it loads, and what it picks.
+/// The family page's rules (Pages/FontFamily): what it loads, and what it picks.
 /// </summary>
 public class FamilyTests : AppTest
 {
-    private static string FirstStyleRow(IRenderedComponent<BrasaFen.Client.App> app) => app.Find("div.font-display-group span").TextContent;
+    private static string FirstStyleRow(IRenderedComponent<App> app) => app.Find("div.font-display-group span").TextContent;
+
+    [Fact]
+    public void FetchData_ShowsTheNotFoundViewForAnUnknownFamily()
+    {
+        var app = Open("/family/no-such-family");
+
+        app.WaitForAssertion(() => Assert.Equal("404", app.Find("div.not-found-container h1").TextContent));
+        Assert.Contains("<title>404 | Bunny Fonts</title>", app.Markup);
+    }
+
+    [Fact]
+    public void FetchData_SaysNAWhenTheAttributionFails()
+    {
+        var app = Open("/family/lato");
+
+        app.WaitForAssertion(() => Assert.Equal("N/A", app.Find("a.license-url").TextContent));
+        Assert.Equal("#", app.Find("a.license-url").GetAttribute("href"));
+        Assert.Contains("No license information found.", app.Find("p.license-paragraph").TextContent);
+    }
+
+    [Fact]
+    public void AddFont_OpensTheFontsSidebarOnTheFirstPickOnly()
+    {
+        var app = Browse();
+        Navigate("/family/aleo");
+        app.WaitForAssertion(() => Assert.Equal(6, app.FindAll("a.add-btn").Count));
+
+        Click(app, "a.add-btn");
+        Click(app, "div.sidebar h3.close-btn");
+        Act(app, () => app.FindAll("a.add-btn")[1].Click());
+
+        Assert.DoesNotContain("slideInRight", app.Find("div.sidebar").ClassName);
+        Assert.Equal(new[] { "Remove", "Remove", "Add variant" }, app.FindAll("a.add-btn").Take(3).Select(a => a.TextContent));
+    }
 
     [Fact]
     public void OpeningAFamily_LeavesTheCataloguePagesShareAsItCame()
@@ -19,7 +54,7 @@ public class FamilyTests : AppTest
 
         Navigate("/");
         app.WaitForAssertion(() => Assert.Equal("26 families", Families(app)));
-        app.FindAll("div.sidebar-card")[1].Click();
+        Click(app, "div.sidebar-card", "Serif");
         app.WaitForAssertion(() => Assert.Equal("2 families", Families(app)));
 
         Navigate("/family/aleo");
