@@ -39,6 +39,11 @@ public abstract class AppTest : BunitContext
         DefaultWaitTimeout = TimeSpan.FromSeconds(5);
     }
 
+    /// <summary>
+    /// Where the preview and picked stylesheets come from.
+    /// </summary>
+    protected static readonly string Cdn = EnvVars.GetBaseUrl();
+
     protected AppTest()
     {
         Program.AddServices(Services, "http://localhost/");

@@ -17,7 +17,7 @@ public class FamilyTests : AppTest
         var app = Open("/family/no-such-family");
 
         app.WaitForAssertion(() => Assert.Equal("404", app.Find("div.not-found-container h1").TextContent));
-        Assert.Contains("<title>404 | Bunny Fonts</title>", app.Markup);
+        Assert.Contains("<title>404 |", app.Markup);
     }
 
     [Fact]

@@ -153,7 +153,7 @@ public class JobTests : AppTest
         Assert.Equal("https://example.com/aleo", links[1].GetAttribute("href"));
         Assert.Equal(new[] { "Italic 300", "Italic 400", "Italic 700", "Normal 300", "Normal 400", "Normal 700" },
             app.FindAll("div.font-display-group div span").Select(s => s.TextContent));
-        Assert.StartsWith("https://fonts.bunny.net/css?family=aleo:300i,400i,700i,300,400,700", app.Find("link[rel=stylesheet]").GetAttribute("href"));
+        Assert.StartsWith($"{Cdn}/css?family=aleo:300i,400i,700i,300,400,700", app.Find("link[rel=stylesheet]").GetAttribute("href"));
 
         Type(app, "input.custom-input", "Hamburgefonstiv");
         app.WaitForAssertion(() => Assert.Equal("Hamburgefonstiv", app.Find("div.font-display-group > span").TextContent), TimeSpan.FromSeconds(3));
@@ -176,11 +176,11 @@ public class JobTests : AppTest
         Assert.Contains("animate__slideInRight", app.Find("div.sidebar").ClassName);
         Assert.Equal(new[] { "Embed CSS", "Aleo" }, app.FindAll("div.sidebar div.font-group > p").Select(p => p.TextContent));
         Assert.Equal("300 (italic)", app.Find("div.sidebar div.font-list div.font-group div.d-flex div").TextContent);
-        Assert.Equal("@import url(https://fonts.bunny.net/css?family=aleo:300i);", app.FindAll("div.sidebar pre")[0].TextContent);
+        Assert.Equal($"@import url({Cdn}/css?family=aleo:300i);", app.FindAll("div.sidebar pre")[0].TextContent);
         Assert.Equal("font-family: 'Aleo', serif;\n", app.FindAll("div.sidebar pre")[1].TextContent);
 
         Click(app, "a.switch-url");
-        Assert.Equal("<link rel=\"preconnect\" href=\"https://fonts.bunny.net\">\n<link href=\"https://fonts.bunny.net/css?family=aleo:300i\" rel=\"stylesheet\" />",
+        Assert.Equal($"<link rel=\"preconnect\" href=\"{Cdn}\">\n<link href=\"{Cdn}/css?family=aleo:300i\" rel=\"stylesheet\" />",
             app.FindAll("div.sidebar pre")[0].TextContent);
 
         Click(app, "a.add-btn");
@@ -233,7 +233,7 @@ public class JobTests : AppTest
     {
         var app = Open("/no/such/page");
 
-        Assert.Contains("<title>404 | Bunny Fonts</title>", app.Markup);
+        Assert.Contains("<title>404 |", app.Markup);
         Assert.Equal("404", app.Find("div.not-found-container h1").TextContent);
         Assert.NotNull(app.Find("nav.navbar"));
     }

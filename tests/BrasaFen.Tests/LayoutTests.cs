@@ -23,7 +23,7 @@ public class LayoutTests : AppTest
             ["Aleo"] = new() { "700i", "400", "700" },
         };
 
-        Assert.Equal("https://fonts.bunny.net/css?family=aleo:400,700,700i|fira-code:300,700", layout.GenerateCSSUrl());
+        Assert.Equal($"{Cdn}/css?family=aleo:400,700,700i|fira-code:300,700", layout.GenerateCSSUrl());
         Assert.Equal(new[] { "font-family: 'Aleo', serif;", "font-family: 'Fira Code', monospace;" }, layout.GenerateCSSIncludes());
     }
 
@@ -36,11 +36,11 @@ public class LayoutTests : AppTest
         Assert.Equal(new[] { "400", "700 (italic)" }, app.FindAll("div.sidebar div.font-list div.d-flex > div").Select(d => d.TextContent));
 
         Click(app, "div.sidebar div.font-list div.d-flex a:not(.switch-url)");
-        Assert.Equal("@import url(https://fonts.bunny.net/css?family=lato:700i);", app.Find("div.sidebar pre").TextContent);
+        Assert.Equal($"@import url({Cdn}/css?family=lato:700i);", app.Find("div.sidebar pre").TextContent);
         Assert.Equal(new[] { "700i" }, SavedData().SelectedVariants["Lato"]);
 
         Click(app, "div.sidebar div.font-list div.d-flex a:not(.switch-url)");
-        Assert.Equal("@import url(https://fonts.bunny.net/css);", app.Find("div.sidebar pre").TextContent);
+        Assert.Equal($"@import url({Cdn}/css);", app.Find("div.sidebar pre").TextContent);
         Assert.DoesNotContain("Embed CSS", app.Find("div.sidebar").TextContent);
         Assert.Empty(SavedData().SelectedVariants);
     }
