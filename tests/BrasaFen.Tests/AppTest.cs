@@ -16,7 +16,7 @@ namespace BrasaFen.Tests;
 /// </summary>
 public abstract class AppTest : BunitContext
 {
-    protected readonly HttpTest Http = new();
+    private readonly HttpTest Http = new();
 
     /// <summary>
     /// Six families with their own category, style count and subsets, then twenty one-style
@@ -72,7 +72,7 @@ public abstract class AppTest : BunitContext
     /// </summary>
     public IRenderedComponent<App> Open(string route)
     {
-        Services.GetRequiredService<NavigationManager>().NavigateTo(route);
+        Navigate(route);
         return Render<App>();
     }
 
