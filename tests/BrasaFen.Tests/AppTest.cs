@@ -129,6 +129,18 @@ public abstract class AppTest : BunitContext
     {
     }
 
+    /// <summary>
+    /// Opens Aleo's page from Browse, as a user does once the catalogue is in, and waits for its
+    /// six previews.
+    /// </summary>
+    protected IRenderedComponent<App> OpenAleo()
+    {
+        var app = Browse();
+        Navigate("/family/aleo");
+        app.WaitForAssertion(() => Assert.Equal(6, app.FindAll("a.add-btn").Count));
+        return app;
+    }
+
     protected static string Families(IRenderedComponent<App> app) => app.Find("p.families").TextContent;
 
     protected override void Dispose(bool disposing)

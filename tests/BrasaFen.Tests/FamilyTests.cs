@@ -33,9 +33,7 @@ public class FamilyTests : AppTest
     [Fact]
     public void AddFont_OpensTheFontsSidebarOnTheFirstPickOnly()
     {
-        var app = Browse();
-        Navigate("/family/aleo");
-        app.WaitForAssertion(() => Assert.Equal(6, app.FindAll("a.add-btn").Count));
+        var app = OpenAleo();
 
         Click(app, "a.add-btn");
         Click(app, "div.sidebar h3.close-btn");
@@ -48,9 +46,8 @@ public class FamilyTests : AppTest
     [Fact]
     public void OpeningAFamily_LeavesTheCataloguePagesShareAsItCame()
     {
-        var app = Browse();
-        Navigate("/family/aleo");
-        app.WaitForAssertion(() => Assert.Equal("Italic 300", FirstStyleRow(app)));
+        var app = OpenAleo();
+        Assert.Equal("Italic 300", FirstStyleRow(app));
 
         Navigate("/");
         app.WaitForAssertion(() => Assert.Equal("26 families", Families(app)));

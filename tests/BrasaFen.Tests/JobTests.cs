@@ -142,10 +142,9 @@ public class JobTests : AppTest
     [Fact]
     public void FamilyPage_ShowsTheFamilyItsLicenceAndOnePreviewPerStyleAndWeight()
     {
-        var app = Browse();
-        Navigate("/family/aleo");
+        var app = OpenAleo();
 
-        app.WaitForAssertion(() => Assert.Equal("Aleo", app.Find("h1").TextContent));
+        Assert.Equal("Aleo", app.Find("h1").TextContent);
         Assert.Equal("Serif", app.Find("div.family h3").TextContent);
         Assert.Equal("6 styles", app.Find("div.styles").TextContent);
         var links = app.FindAll("p.license-paragraph a.license-url");
@@ -167,9 +166,7 @@ public class JobTests : AppTest
     [Fact]
     public void Selection_AddsAndRemovesVariantsAndGivesTheirCss()
     {
-        var app = Browse();
-        Navigate("/family/aleo");
-        app.WaitForAssertion(() => Assert.Equal(6, app.FindAll("a.add-btn").Count));
+        var app = OpenAleo();
 
         Click(app, "a.add-btn");
         Assert.Equal("Remove", app.FindAll("a.add-btn")[0].TextContent);
