@@ -158,6 +158,7 @@ public class JobTests : AppTest
         app.WaitForAssertion(() => Assert.Equal("Hamburgefonstiv", app.Find("div.font-display-group > span").TextContent), TimeSpan.FromSeconds(3));
         Click(app, "a.reset-link");
         Assert.Equal("The quick brown fox jumps over the lazy dog", app.Find("div.font-display-group > span").TextContent);
+        Assert.Equal("The quick brown fox jumps over the lazy dog", app.Find("input.custom-input").GetAttribute("value"));
 
         Slide(app, "input.family-slider", "20");
         Assert.Contains("font-size: 20px;", app.Find("div.font-display-group > span").GetAttribute("style"));

@@ -265,6 +265,7 @@ namespace BrasaFen.Client.Pages
         public async Task ResetSample()
         {
             Data.CurrText = DefaultText;
+            BufferedSampleText = DefaultText;
             Data.UpdatePreferences(localStorage);
         }
         /// <summary>
