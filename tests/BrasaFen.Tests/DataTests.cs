@@ -1,4 +1,5 @@
 using Blazored.LocalStorage;
+using BrasaFen.Client.Models;
 using BrasaFen.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -6,7 +7,7 @@ using Xunit;
 namespace BrasaFen.Tests;
 
 /// <summary>
-/// The preferences kept in local storage (Services/Data).
+/// The preferences kept in local storage (Services/Data), and the font models (Models/Font).
 /// </summary>
 public class DataTests : AppTest
 {
@@ -37,5 +38,13 @@ public class DataTests : AppTest
         Assert.Equal("The quick brown fox jumps over the lazy dog.", data.CurrText);
         Assert.False(data.IsDarkMode);
         Assert.Empty(data.SelectedVariants);
+    }
+
+    [Fact]
+    public void FontModel_MatchingModelsWithTheirOwnListsAreOneKey()
+    {
+        FontModel Model() => new() { FontFamily = "Lato", FontVariants = { new FontVariant { Language = "latin", FontStyle = "normal", FontWeight = "400" } } };
+
+        Assert.Single(new HashSet<FontModel> { Model(), Model() });
     }
 }

@@ -71,11 +71,10 @@ namespace BrasaFen.Client.Models
 
         public override bool Equals(object? obj) => Equals(obj as FontModel);
         /// <summary>
-        /// This hashes the list reference, not its items, so two models that Equals calls equal can
-        /// hash differently when they hold separate but matching lists; that breaks lookups in hash
-        /// sets and dictionaries.
+        /// Hashes the family and the number of variants, which models that Equals calls equal
+        /// always share, even when they hold separate but matching lists.
         /// </summary>
-        public override int GetHashCode() => (FontFamily, FontVariants).GetHashCode();
+        public override int GetHashCode() => (FontFamily, FontVariants.Count).GetHashCode();
 
     }
 
