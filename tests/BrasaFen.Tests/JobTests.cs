@@ -1,5 +1,7 @@
 using Bunit;
 using BrasaFen.Client;
+using BrasaFen.Services;
+using Microsoft.Extensions.DependencyInjection;
 using Sve.Blazor.InfiniteScroll.Components;
 using Xunit;
 
@@ -152,7 +154,7 @@ public class JobTests : AppTest
         Assert.Equal("https://example.com/aleo", links[1].GetAttribute("href"));
         Assert.Equal(new[] { "Italic 300", "Italic 400", "Italic 700", "Normal 300", "Normal 400", "Normal 700" },
             app.FindAll("div.font-display-group div span").Select(s => s.TextContent));
-        Assert.StartsWith($"{Cdn}/css?family=aleo:300i,400i,700i,300,400,700", app.Find("link[rel=stylesheet]").GetAttribute("href"));
+        Assert.Equal($"{Cdn}/css?family=aleo:300i,400i,700i,300,400,700", app.Find("link[rel=stylesheet]").GetAttribute("href"));
 
         Type(app, "input.custom-input", "Hamburgefonstiv");
         app.WaitForAssertion(() => Assert.Equal("Hamburgefonstiv", app.Find("div.font-display-group > span").TextContent), TimeSpan.FromSeconds(3));
@@ -162,6 +164,11 @@ public class JobTests : AppTest
 
         Slide(app, "input.family-slider", "20");
         Assert.Contains("font-size: 20px;", app.Find("div.font-display-group > span").GetAttribute("style"));
+
+        Type(app, "input.custom-input", "Left behind");
+        Navigate("/");
+        Thread.Sleep(500); // past the page's 300 ms debounce
+        Assert.Equal("The quick brown fox jumps over the lazy dog", Services.GetRequiredService<Data>().CurrText);
     }
 
     [Fact]

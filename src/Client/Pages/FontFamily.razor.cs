@@ -324,10 +324,10 @@ namespace BrasaFen.Client.Pages
                     toReturn.Pairs[style] = toReturn.CurrVariant.Weights.ToList<int>();
                     foreach (var wght in toReturn.CurrVariant.Weights)
                     {
-                        // Because i counts styles rather than weights, every weight gets a
-                        // trailing comma and the query ends with one. For example normal and
-                        // italic with 400 and 700 give "400,700,400i,700i,".
-                        if (i < toReturn.CurrVariant.Styles.Count)
+                        // Every weight but the last weight of the last style is followed by a
+                        // comma. For example normal and italic with 400 and 700 give
+                        // "400,700,400i,700i".
+                        if (i < toReturn.CurrVariant.Styles.Count - 1 || wght != toReturn.CurrVariant.Weights.Last())
                         {
                             toReturn.FontQuery += $"{wght}{(style == "italic" ? "i" : "")},";
                         }
@@ -347,7 +347,11 @@ namespace BrasaFen.Client.Pages
             ApplicationState.PersistAsJson("PageData", PageInfo);
             return Task.CompletedTask;
         }
-        public void Dispose() => _subscription.Dispose();
+        public void Dispose()
+        {
+            _subscription.Dispose();
+            timer?.Dispose();
+        }
         protected override async Task OnInitializedAsync()
         {
             // The subscription is registered before loading so the fetched data can be saved for
