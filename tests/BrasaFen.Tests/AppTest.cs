@@ -46,13 +46,35 @@ public abstract class AppTest : BunitContext
 
     protected AppTest()
     {
+        ListArrives.SetResult();
         Program.AddServices(Services, "http://localhost/");
         AddBunitPersistentComponentState();
         JSInterop.Mode = JSRuntimeMode.Loose;
-        Http.ForCallsTo("http://localhost/list").RespondWith(JsonConvert.SerializeObject(Catalogue));
+        Http.ForCallsTo("http://localhost/list").RespondWith(() => new HeldContent(ListArrives.Task, JsonConvert.SerializeObject(Catalogue)));
         Http.ForCallsTo("http://localhost/getAttribution*").WithQueryParam("family", "aleo")
             .RespondWithJson(new { family = "aleo", license_name = "SIL Open Font License, 1.1", license_url = "https://example.com/ofl", copyright = "Copyright 2020 The Aleo Authors (https://example.com/aleo)" });
         Http.ForCallsTo("http://localhost/getAttribution*").RespondWith("", 404);
+    }
+
+    /// <summary>
+    /// The catalogue's list is on its way until this is set; a test that needs the page while it
+    /// loads makes a new one before opening the page.
+    /// </summary>
+    protected TaskCompletionSource ListArrives = new();
+
+    private sealed class HeldContent(Task arrives, string body) : HttpContent
+    {
+        protected override async Task SerializeToStreamAsync(Stream stream, System.Net.TransportContext? context)
+        {
+            await arrives;
+            await stream.WriteAsync(System.Text.Encoding.UTF8.GetBytes(body));
+        }
+
+        protected override bool TryComputeLength(out long length)
+        {
+            length = 0;
+            return false;
+        }
     }
 
     private static KeyValuePair<string, object> Family(string name, string category, int[] weights, string[] styles, params string[] subsets)

@@ -50,7 +50,7 @@ public class JobTests : AppTest
         Assert.Equal(18, app.FindAll("link[rel=stylesheet]").Count);
 
         ScrollToEnd(app);
-        app.WaitForAssertion(() => Assert.True(CardNames(app).Length > 18));
+        app.WaitForAssertion(() => Assert.Equal(24, CardNames(app).Length));
     }
 
     [Fact]
@@ -70,8 +70,12 @@ public class JobTests : AppTest
     [Fact]
     public void FiltersSidebar_OpensFiltersByCategoryStylesAndLanguageAndCloses()
     {
-        var app = Browse();
+        ListArrives = new();
+        var app = Open("/");
         var filters = () => app.FindAll("div.sidebar")[1];
+        Assert.All(app.FindAll("button.right-arrow"), b => Assert.True(b.HasAttribute("disabled")));
+        ListArrives.SetResult();
+        app.WaitForAssertion(() => Assert.Equal("26 families", Families(app)));
 
         Click(app, "button[aria-label='Toggle Filters']");
         Assert.Contains("animate__slideInRight", filters().ClassName);
@@ -101,7 +105,11 @@ public class JobTests : AppTest
     [Fact]
     public void SortAndDisplay_OrderTheCardsAndLayThemOutAsGridOrList()
     {
-        var app = Browse();
+        ListArrives = new();
+        var app = Open("/");
+        Assert.All(app.FindAll("button[aria-label='Sorting Options']"), b => Assert.True(b.HasAttribute("disabled")));
+        ListArrives.SetResult();
+        app.WaitForAssertion(() => Assert.Equal("26 families", Families(app)));
 
         Click(app, "button[aria-label='Sorting Options']");
         Assert.All(app.FindAll("a.dropdown-item").Where(a => a.TextContent == "Descending"), a => Assert.Contains("d-block", a.ParentElement!.ClassName));

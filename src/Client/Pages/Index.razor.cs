@@ -361,6 +361,7 @@ namespace BrasaFen.Client.Pages
             // The first page shows 18 cards and each scroll step adds 6. Both are multiples of 3,
             // so rows stay full in the three-column grid.
             int amount = FirstRun ? 18 : 6;
+            FirstRun = false;
 
             // Variants works as a queue of cards not yet shown. Each item taken moves from its
             // front to InfiniteVariants, so RemoveAt(0) stays aligned with Take. The loop goes
@@ -892,6 +893,7 @@ namespace BrasaFen.Client.Pages
             }
             builder.AddAttribute(14, "class", "btn custom-btn dropdown-toggle " + (SidebarOpen ? "left-arrow" : "right-arrow"));
             builder.AddAttribute(15, "type", "button");
+            builder.AddAttribute(16, "disabled", Loading);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -911,20 +913,21 @@ namespace BrasaFen.Client.Pages
             builder.AddAttribute(5, "class", "btn custom-btn btn-drop dropdown-toggle");
             builder.AddAttribute(6, "type", "button");
             builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { SortDropdownVisible = !SortDropdownVisible; }));
+            builder.AddAttribute(8, "disabled", Loading);
             builder.CloseElement();
-            builder.AddMarkupContent(8, "\n");
-            builder.OpenElement(9, "div");
-            builder.AddAttribute(10, "class", menuClass + (SortDropdownVisible ? "d-block" : ""));
-            builder.OpenElement(11, "a");
-            builder.AddAttribute(12, "class", "dropdown-item");
-            builder.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { SetOrder(false); }));
-            builder.AddContent(14, "Ascending");
+            builder.AddMarkupContent(9, "\n");
+            builder.OpenElement(10, "div");
+            builder.AddAttribute(11, "class", menuClass + (SortDropdownVisible ? "d-block" : ""));
+            builder.OpenElement(12, "a");
+            builder.AddAttribute(13, "class", "dropdown-item");
+            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { SetOrder(false); }));
+            builder.AddContent(15, "Ascending");
             builder.CloseElement();
-            builder.AddMarkupContent(15, "\n");
-            builder.OpenElement(16, "a");
-            builder.AddAttribute(17, "class", "dropdown-item");
-            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { SetOrder(true); }));
-            builder.AddContent(19, "Descending");
+            builder.AddMarkupContent(16, "\n");
+            builder.OpenElement(17, "a");
+            builder.AddAttribute(18, "class", "dropdown-item");
+            builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { SetOrder(true); }));
+            builder.AddContent(20, "Descending");
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
