@@ -12,16 +12,16 @@ namespace BrasaFen.Services
 
         public bool IsDarkMode = false;
 
-        public void UpdatePreferences(ISyncLocalStorageService temp)
+        public void UpdatePreferences(ISyncLocalStorageService localStorage)
         {
             // Serializes the whole object, so SidebarOpen is written too, though restore never
             // reads it back.
-            temp.SetItem("Preferences", JsonConvert.SerializeObject(this));
+            localStorage.SetItem("Preferences", JsonConvert.SerializeObject(this));
         }
 
-        public void RestorePreferences(ISyncLocalStorageService temp)
+        public void RestorePreferences(ISyncLocalStorageService localStorage)
         {
-            string result = temp.GetItem<string>("Preferences");
+            string result = localStorage.GetItem<string>("Preferences");
 
             // A missing or blank entry leaves the current defaults untouched.
             if (!string.IsNullOrWhiteSpace(result))
