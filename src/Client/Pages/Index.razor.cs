@@ -126,11 +126,11 @@ namespace BrasaFen.Client.Pages
             SortDropdownVisible = false;
         }
 
-        public async Task SetText(string a)
+        public async Task SetText(string text)
         {
             // Both the buffered input and the value in Data are updated, so the text box and the
             // cards stay in step.
-            BufferedSampleText = a;
+            BufferedSampleText = text;
             Data.CurrText = BufferedSampleText;
             DropdownVisible = false;
             Data.UpdatePreferences(localStorage);
@@ -156,7 +156,7 @@ namespace BrasaFen.Client.Pages
             return EnvVars.GetBaseUrl() + "/css?family=" + id + "&display=fallback";
         }
 
-        Timer aTimer, bTimer, cTimer;
+        Timer searchTimer, sampleTimer, styleTimer;
 
         /// <summary>
         /// Assumes the input has no empty words. A double space or an empty string would make
@@ -181,7 +181,7 @@ namespace BrasaFen.Client.Pages
         /// </summary>
         public string ParseStr(string str)
         {
-            string[] grm = str.Split("-");
+            string[] parts = str.Split("-");
             string text = "";
 
             if (str.Contains("-ext"))
@@ -190,9 +190,9 @@ namespace BrasaFen.Client.Pages
                 text = UppercaseFirst(text);
             } 
             
-            else if (grm.Length > 1)
+            else if (parts.Length > 1)
             {
-                text = UppercaseFirst(grm[0]) + " (" + UppercaseFirst(grm[1]) + ")";
+                text = UppercaseFirst(parts[0]) + " (" + UppercaseFirst(parts[1]) + ")";
                 text = text.Replace("Hongkong", "Hong Kong");
             }
 
@@ -306,17 +306,17 @@ namespace BrasaFen.Client.Pages
 
                 // Each of the three timers is a one-shot 100 ms debounce. The key-up handlers
                 // restart it, so the work runs only once input has paused for 100 ms.
-                aTimer = new Timer(100);
-                aTimer.Elapsed += OnUserFinishSearch;
-                aTimer.AutoReset = false;
+                searchTimer = new Timer(100);
+                searchTimer.Elapsed += OnUserFinishSearch;
+                searchTimer.AutoReset = false;
 
-                bTimer = new Timer(100);
-                bTimer.Elapsed += OnUserFinishSample;
-                bTimer.AutoReset = false;
+                sampleTimer = new Timer(100);
+                sampleTimer.Elapsed += OnUserFinishSample;
+                sampleTimer.AutoReset = false;
 
-                cTimer = new Timer(100);
-                cTimer.Elapsed += OnUserFinishStyle;
-                cTimer.AutoReset = false;
+                styleTimer = new Timer(100);
+                styleTimer.Elapsed += OnUserFinishStyle;
+                styleTimer.AutoReset = false;
 
                 Dictionary<string, DisplayVariant> vars = new();
 
@@ -367,9 +367,9 @@ namespace BrasaFen.Client.Pages
             // front to InfiniteVariants, so RemoveAt(0) stays aligned with Take. The loop goes
             // over a copy because Variants changes inside it. When fewer items remain than amount,
             // only those are moved, and an empty queue does nothing.
-            foreach (var a in Variants.Take(amount).ToList())
+            foreach (var variant in Variants.Take(amount).ToList())
             {
-                InfiniteVariants.Add(a);
+                InfiniteVariants.Add(variant);
                 Variants.RemoveAt(0);
             }
         }
@@ -377,20 +377,20 @@ namespace BrasaFen.Client.Pages
         private void HandleKeyUpSearch(KeyboardEventArgs e)
         {
             // Stop followed by Start resets the countdown on every keystroke.
-            aTimer.Stop();
-            aTimer.Start();
+            searchTimer.Stop();
+            searchTimer.Start();
         }
 
         private void HandleKeyUpSample(KeyboardEventArgs e)
         {
-            bTimer.Stop();
-            bTimer.Start();
+            sampleTimer.Stop();
+            sampleTimer.Start();
         }
 
         private void HandleKeyUpStyle()
         {
-            cTimer.Stop();
-            cTimer.Start();
+            styleTimer.Stop();
+            styleTimer.Start();
         }
 
         private void OnUserFinishSearch(Object source, ElapsedEventArgs e)
@@ -939,9 +939,9 @@ namespace BrasaFen.Client.Pages
         /// </summary>
         void IDisposable.Dispose()
         {
-            aTimer?.Dispose();
-            bTimer?.Dispose();
-            cTimer?.Dispose();
+            searchTimer?.Dispose();
+            sampleTimer?.Dispose();
+            styleTimer?.Dispose();
         }
     }
 }
