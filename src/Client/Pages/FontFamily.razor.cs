@@ -209,7 +209,7 @@ namespace BrasaFen.Client.Pages
                     builder.OpenElement(81, "div");
                     builder.AddAttribute(82, "class", "d-flex justify-content-between");
                     builder.OpenElement(83, "span");
-                    builder.AddContent(84, UppercaseFirst(style.Key.ToString()));
+                    builder.AddContent(84, UppercaseFirst(style.Key));
                     builder.AddContent(85, " ");
                     builder.AddContent(86, wght);
                     builder.CloseElement();
@@ -235,7 +235,7 @@ namespace BrasaFen.Client.Pages
                     builder.OpenElement(95, "span");
                     // AdobeBlank is the fallback so text stays invisible rather than showing a
                     // substitute face while the real font loads.
-                    builder.AddAttribute(96, "style", "display:inline-block;padding-top:10px;font-family:\"" + PageData.CurrVariant.FamilyName + "\", AdobeBlank; font-style:" + style.Key.ToString() + "; font-weight:" + wght.ToString() + "; font-size: " + FontSize.ToString() + "px;");
+                    builder.AddAttribute(96, "style", "display:inline-block;padding-top:10px;font-family:\"" + PageData.CurrVariant.FamilyName + "\", AdobeBlank; font-style:" + style.Key + "; font-weight:" + wght.ToString() + "; font-size: " + FontSize.ToString() + "px;");
                     builder.AddContent(97, string.IsNullOrWhiteSpace(Data.CurrText) ? DefaultText : Data.CurrText);
                     builder.CloseElement();
                     builder.CloseElement();
@@ -438,9 +438,9 @@ namespace BrasaFen.Client.Pages
             else
             {
                 // Duplicates are skipped, so repeated clicks keep each variant once.
-                if (!Data.SelectedVariants[PageData.CurrVariant.FamilyName].Contains(weight.ToString() ?? ""))
+                if (!Data.SelectedVariants[PageData.CurrVariant.FamilyName].Contains(weight.ToString()))
                 {
-                    Data.SelectedVariants[PageData.CurrVariant.FamilyName].Add(weight.ToString() ?? "");
+                    Data.SelectedVariants[PageData.CurrVariant.FamilyName].Add(weight.ToString());
                 }
             }
 

@@ -94,11 +94,11 @@ namespace BrasaFen.Client.Shared
                 // ?family=lato:400,700i|roboto:400.
                 if (ind == 0)
                 {
-                    OutStr += ($"?family={FamilyStr}");
+                    OutStr += $"?family={FamilyStr}";
                 }
                 else
                 {
-                    OutStr += ($"|{FamilyStr}");
+                    OutStr += $"|{FamilyStr}";
                 }
                 // Sorts the stored list in place, so the order saved in Data.SelectedVariants
                 // changes too. Ordinal string order puts "700" before "700i".
